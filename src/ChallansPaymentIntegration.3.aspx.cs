@@ -17,9 +17,6 @@ using System.IO;
 using NPOI.SS.UserModel;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
-using Jalsano.TDS.BusinessLayer.ServiceDataAdapters;
-using Jalsano.TDS.BusinessLayer.ServiceDataLayer;
-using Jalsano.TDS.Facade.Rajasthan;
 using System.Collections.Generic;
 using Ionic.Zip;
 

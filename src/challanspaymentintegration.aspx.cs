@@ -17,8 +17,6 @@ using Jalsano.Framework;
 using NPOI.XSSF.UserModel;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
-using Jalsano.Security;
-using Jalsano.WebLicense;
 
 
 public partial class Challan_ChallansPaymentIntegration : BasePage, System.Web.SessionState.IRequiresSessionState
@@ -233,16 +231,15 @@ public partial class Challan_ChallansPaymentIntegration : BasePage, System.Web.S
         // CreateChallan runs before UpdateNullChallan, so the challans it creates exist when the
         // update assigns the transaction number and date to challans still without one.
         CreateChallan();
-        // The bank-id ternary here starts with hdnIsIB, not hdnIsUBI. UBI maps to
-        // Globals.Banks.UBI only when the EnableTan app setting is "1". With any other value, and
-        // no other flag set, it falls through to IndusIndBank.
+        // The bank-id ternary starts with hdnIsUBI, so UBI's challans get Globals.Banks.UnionBank, the
+        // id that GetTTUMData, GetTTUMMonthList and GetRT01Data use for UBI.
         updateCount=new ChallanFacade().UpdateNullChallan(txtTransactionNo.Text, Common.ConvertToDateTime(txtTransactionDate.Text),
                                           (hdnIsUBI.Value == "1" || hdnIsUCO.Value == "1" ||
                                            hdnIsSBP.Value == "1" || hdnIsCB.Value == "1" || hdnIsCBI.Value == "1" ||
                                             hdnIsAB.Value == "1" || hdnIsUB.Value == "1" || hdnIsSynd.Value == "1"
                                             || hdnIsOBC.Value == "1" || hdnIsCorp.Value == "1" || hdnIsJK.Value == "1"
                                             ),
-                                            hdnIsIB.Value == "1" ? (int)Globals.Banks.UnionBank : hdnIsUCO.Value == "1" ? (int)Globals.Banks.UCO : hdnIsSBP.Value == "1" ? (int)Globals.Banks.SBP :
+                                            hdnIsUBI.Value == "1" ? (int)Globals.Banks.UnionBank : hdnIsUCO.Value == "1" ? (int)Globals.Banks.UCO : hdnIsSBP.Value == "1" ? (int)Globals.Banks.SBP :
                                                     hdnIsCB.Value == "1" ? (int)Globals.Banks.CB : hdnIsCBI.Value == "1" ? (int)Globals.Banks.CBI :
                                                     hdnIsAB.Value == "1" ? (int)Globals.Banks.AndhraBank : (hdnIsUBI.Value == "1" && showCAPEInvalidNewTan != false) ? (int)Globals.Banks.UBI :
                                                     hdnIsUB.Value == "1" ? (int)Globals.Banks.UnitedBank :
