@@ -36,9 +36,8 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         foreach (System.Data.DataRow dr in tbl.AsEnumerable())
         {
             string Formtype = dr.Field<string>("FORMTYPE");
-            // This test is a substring check on the comma list, so a form type that is contained
-            // in one already listed is not added again.
-            if (!abbrformtype.Contains(Formtype))
+            // Each form type is listed once; the test compares whole items of the comma list.
+            if (!abbrformtype.Split(',').Contains(Formtype))
                 abbrformtype=abbrformtype==""?Formtype:abbrformtype+","+ Formtype;
         }
         // The list is split on commas again below, so a FORMTYPE value holding a comma would

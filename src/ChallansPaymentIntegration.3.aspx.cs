@@ -429,10 +429,9 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         foreach (RT01 obj in RT01List)
         {
             string temp = obj.NatureofPayment;
-            // Builds a comma-separated list of distinct NatureofPayment values. Contains matches
-            // substrings, so a value already part of a longer listed value is skipped and its rows
-            // are never written.
-            if (!TTUMFormTypes.Contains(temp))
+            // Builds a comma-separated list of distinct NatureofPayment values, comparing whole
+            // items, so a value that is part of a longer listed value is still listed.
+            if (!TTUMFormTypes.Split(',').Contains(temp))
             {
                 TTUMFormTypes = TTUMFormTypes != "" ? TTUMFormTypes + "," + temp : temp;
             }
