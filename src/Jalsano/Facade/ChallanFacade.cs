@@ -9,8 +9,8 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 {
     public class ChallanFacade
     {
-        // Gives the unsent challans that match the condition the RT file number of this run (the
-        // stored one plus one) and reads them with the sum of their deductions.
+        // Stamps the unsent challans that match the condition with this run's RT file number (the
+        // stored one plus one), then reads them with the sum of their deductions.
         private const string ReadForOltas =
             "WITH stamped AS (UPDATE challan SET rt_file_no = (SELECT number + 1 FROM rt_file) WHERE NOT oltas_sent {0} " +
             "RETURNING id, major_head, nature_of_payment, rt_file_no) " +
@@ -70,6 +70,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             return SqlHelper.ExecuteDataTable(
                 "WITH created AS (INSERT INTO challan (major_head, nature_of_payment) " +
                 "SELECT DISTINCT major_head, nature_of_payment FROM deduction WHERE month = @p0 AND fin_year = @p1 AND challan_id IS NULL " +
+                "ORDER BY major_head, nature_of_payment " +
                 "RETURNING id, major_head, nature_of_payment, challan_no, challan_date), " +
                 "linked AS (UPDATE deduction d SET challan_id = c.id FROM created c WHERE d.month = @p0 AND d.fin_year = @p1 " +
                 "AND d.challan_id IS NULL AND d.major_head = c.major_head AND d.nature_of_payment = c.nature_of_payment) " +
