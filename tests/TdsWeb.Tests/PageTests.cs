@@ -32,12 +32,11 @@ namespace TdsWeb.Tests
             Site.Deduct(1, 12, "26Q", "94A", "0020", 1000.50m);
             Browser browser = new Browser("").Click("btnGenerateTTUM", "txtAccountNo", "POOL0001");
 
-            string disposition;
-            byte[] sent = browser.Download("hlinkDownloadTTUM", out disposition);
+            byte[] sent = browser.Download("hlinkDownloadTTUM");
 
             string written = Site.File("TTUM_*.VAL");
             Assert.Equal(File.ReadAllBytes(written), sent);
-            Assert.Equal("attachment; filename=" + Path.GetFileName(written), disposition);
+            Assert.Equal("attachment; filename=" + Path.GetFileName(written), browser.Disposition);
         }
     }
 }

@@ -157,20 +157,16 @@ namespace TdsWeb.Tests
         }
 
         /// <summary>
+        /// The Content-Disposition header of the last response.
+        /// </summary>
+        public string Disposition { get; private set; }
+
+        /// <summary>
         /// Follows the link as a browser resolves it (backslashes as slashes) and gives the bytes sent.
         /// </summary>
-        public byte[] Download(string linkId, out string disposition)
+        public byte[] Download(string linkId)
         {
-            Uri url = new Uri(new Uri(Site.PageUrl), WebUtility.HtmlDecode(Attribute(Tag(linkId), "href")).Replace('\\', '/'));
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-            request.CookieContainer = cookies;
-            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-            using (MemoryStream bytes = new MemoryStream())
-            {
-                disposition = response.Headers["Content-Disposition"];
-                response.GetResponseStream().CopyTo(bytes);
-                return bytes.ToArray();
-            }
+            return Send(new Uri(new Uri(Site.PageUrl), WebUtility.HtmlDecode(Attribute(Tag(linkId), "href")).Replace('\\', '/')).ToString(), null);
         }
 
         private string Tag(string id)
@@ -201,6 +197,7 @@ namespace TdsWeb.Tests
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 using (MemoryStream bytes = new MemoryStream())
                 {
+                    Disposition = response.Headers["Content-Disposition"];
                     response.GetResponseStream().CopyTo(bytes);
                     return bytes.ToArray();
                 }
