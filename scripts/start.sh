@@ -10,7 +10,7 @@ pg_ctlcluster "$version" main start 2>/dev/null || pg_ctlcluster "$version" main
 as_postgres() { runuser -u postgres -- psql -qtAc "$1"; }
 [ "$(as_postgres "SELECT 1 FROM pg_roles WHERE rolname = 'tds'")" = 1 ] || as_postgres "CREATE ROLE tds LOGIN PASSWORD 'tds'"
 [ "$(as_postgres "SELECT 1 FROM pg_database WHERE datname = 'tds'")" = 1 ] || as_postgres "CREATE DATABASE tds OWNER tds"
-PGPASSWORD=tds psql -h 127.0.0.1 -U tds -d tds -q -v ON_ERROR_STOP=1 -f db/schema.sql
+PGPASSWORD=tds PGOPTIONS="--client-min-messages=warning" psql -h 127.0.0.1 -U tds -d tds -q -v ON_ERROR_STOP=1 -f db/schema.sql
 
 dotnet build src/TdsWeb.csproj -nologo -v q
 
