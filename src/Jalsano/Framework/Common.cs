@@ -31,7 +31,7 @@ namespace Jalsano.Framework
         public static DateTime ConvertToDateTime(object value)
         {
             DateTime result;
-            DateTime.TryParseExact(ConvertToString(value).Trim(), new[] { "dd/MM/yyyy", "d/M/yyyy" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out result);
+            DateTime.TryParseExact(ConvertToString(value).Trim(), "d/M/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out result);
             return result;
         }
     }
