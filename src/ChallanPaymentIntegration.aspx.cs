@@ -426,6 +426,13 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             RT02.Dispose();
             WriteToLogFile("Step 13");
         }
+        else
+        {
+            rt04Writer.Close();
+            rt04Writer.Dispose();
+            RT02.Close();
+            RT02.Dispose();
+        }
       WriteToLogFile("Step 14"); 
         string details;
         details = "";

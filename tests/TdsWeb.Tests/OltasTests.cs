@@ -39,6 +39,18 @@ namespace TdsWeb.Tests
         }
 
         [Fact]
+        public void UbiRunOnAMonthWithoutChallansLeavesItsFilesFreeForTheNextRun()
+        {
+            Browser browser = ThroughCreate("UBI").Click("btnGenerateOltas", "ddlMonth", "11");
+            Assert.Empty(Site.Lines(Day + "30.029"));
+
+            browser.Click("btnGenerateOltas");
+
+            Assert.Equal(5, Site.Lines(Day + "30.029").Length);
+            Assert.Equal(5, Site.Lines("C7220080290179" + Day + "32.txt").Length);
+        }
+
+        [Fact]
         public void JkReplacesTheScrollNumbersWithTheTypedNumbers()
         {
             Browser browser = ThroughCreate("JK");
