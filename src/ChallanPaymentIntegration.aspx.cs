@@ -451,11 +451,11 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         // From here on, path points to the TTUM .VAL file in the Oltas folder. Its download link
         // appears only if that file already exists.
         path = path+ "\\"+ fileName;
-        // History copies carry a timestamp down to the second using the 12-hour hh format, so two
-        // runs at the same clock time in the morning and the afternoon share a name. The
-        // dictionary keys are the source paths, so each source is copied once.
-        lstFiles.Add(Rt02FilePath, historyPath + @"\C7220080290179" + DateTime.Now.ToString("ddMMyyhhmmss") + (btanenable ? "40.txt" : "32.txt"));
-        lstFiles.Add(downloadZiplink, historyPath + @"\DedCha_" + DateTime.Now.ToString("ddMMyyhhmmss") + ".zip");
+        // History copies carry a timestamp down to the second on the 24-hour clock, and the RT02
+        // copy keeps the file's own suffix. The dictionary keys are the source paths, so each
+        // source is copied once.
+        lstFiles.Add(Rt02FilePath, historyPath + @"\C7220080290179" + DateTime.Now.ToString("ddMMyyHHmmss") + (btanenable ? "42.txt" : "32.txt"));
+        lstFiles.Add(downloadZiplink, historyPath + @"\DedCha_" + DateTime.Now.ToString("ddMMyyHHmmss") + ".zip");
         WriteToLogFile("Step 16");
         if (File.Exists(path))
         {

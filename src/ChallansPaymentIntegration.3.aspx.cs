@@ -203,7 +203,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             WriteToLogFile("Step 8");
             // The History copy name uses seconds, e.g. DedCha_010325091512.zip, so repeated runs
             // in one day keep separate copies unless they fall in the same second.
-            ListOfFilesToBeCopied.Add(ChallanDeductionLinkZipFilePath, HistoryPath + "\\" + "DedCha_" + DateTime.Now.ToString("ddMMyyhhmmss") + ".zip");
+            ListOfFilesToBeCopied.Add(ChallanDeductionLinkZipFilePath, HistoryPath + "\\" + "DedCha_" + DateTime.Now.ToString("ddMMyyHHmmss") + ".zip");
 
             if (File.Exists(FilesPath))
             {
@@ -348,8 +348,8 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
 
             // FileName on this path is not written to disk; the History copy of the Dtax file is
             // named with seconds plus "32.txt".
-            ListOfFilesToBeCopied.Add(OltasFilePath, HistoryPath + "\\" + DateTime.Now.ToString("ddMMyyhhmmss") + "32.txt");
-            ListOfFilesToBeCopied.Add(ChallanDeductionLinkZipFilePath, HistoryPath + "\\" + "DedCha_" + DateTime.Now.ToString("ddMMyyhhmmss") + ".zip");
+            ListOfFilesToBeCopied.Add(OltasFilePath, HistoryPath + "\\" + DateTime.Now.ToString("ddMMyyHHmmss") + "32.txt");
+            ListOfFilesToBeCopied.Add(ChallanDeductionLinkZipFilePath, HistoryPath + "\\" + "DedCha_" + DateTime.Now.ToString("ddMMyyHHmmss") + ".zip");
 
             WriteToLogFile("Step 8");
 
@@ -514,7 +514,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         FilesPath = FilesPath + @"\" + FileName;
         // DumpFilePath holds the last part file, already deleted above, so File.Exists skips this
         // copy.
-        ListOfFilesToBeCopied.Add(DumpFilePath, HistoryPath + "\\" + DateTime.Now.ToString("ddMMyyhhmmss") + "32.txt");
+        ListOfFilesToBeCopied.Add(DumpFilePath, HistoryPath + "\\" + DateTime.Now.ToString("ddMMyyHHmmss") + "32.txt");
 
         WriteToLogFile("Step 10 . Setting downloading path.");
         if (File.Exists(FilesPath))
