@@ -487,10 +487,9 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         zip.Save(ZipFilePath);
         zip.Dispose();
 
-        // The part files are removed once they are in the zip, so the zip is the only copy.
+        // The part files are listed here and removed at the end, after the last one is copied to
+        // History, so the zip is the only copy left in the Oltas folder.
         string[] Files = Directory.GetFiles(FilesPath, "Dtax_*.txt");
-        foreach (string f in Files)
-            File.Delete(f);
 
         string details = string.Empty;
         details += "OLTAS File " + FileName + " is Created by " + SessionHelper.Current.AuthenticationService.AuthenticatedUser.UserName + " on " + DateTime.Now.ToString();
@@ -512,8 +511,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             FileName = "TTUM_" + DateTime.Now.ToString("ddMMyy") + ".VAL";
         }
         FilesPath = FilesPath + @"\" + FileName;
-        // DumpFilePath holds the last part file, already deleted above, so File.Exists skips this
-        // copy.
+        // DumpFilePath holds the last part file; the part files are deleted only after this copy.
         ListOfFilesToBeCopied.Add(DumpFilePath, HistoryPath + "\\" + DateTime.Now.ToString("ddMMyyHHmmss") + "32.txt");
 
         WriteToLogFile("Step 10 . Setting downloading path.");
@@ -541,6 +539,8 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
                 File.Copy(kvp.Key, kvp.Value, true);
             }
         }
+        foreach (string f in Files)
+            File.Delete(f);
         WriteToLogFile("Step 12 . End GenerateFilesforKB()");
     }
 
