@@ -589,8 +589,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             string[] sheetNoRowNumAndStartingCol = sheetNoAndRownum[k].Split(',');
             string sheetName = sheetNoRowNumAndStartingCol[0];
             int rownum = Convert.ToInt32(sheetNoRowNumAndStartingCol[1]) - 1;
-            // The starting column read here is overwritten by the loop below, so cells always
-            // begin at column 0.
+            // Each row's cells begin at the starting column read here.
             int col = Convert.ToInt32(sheetNoRowNumAndStartingCol[2]);
             DataTable dt = new DataTable();
             dt = ds.Tables[k];
@@ -601,9 +600,9 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             {
                 object[] RowValues = row.ItemArray;
                 IRow row1 = sheet1.CreateRow(rownum);
-                for (col = 0; col < RowValues.Length; col++)
+                for (int i = 0; i < RowValues.Length; i++)
                 {
-                    row1.CreateCell(col).SetCellValue(Convert.ToString(RowValues[col]));
+                    row1.CreateCell(col + i).SetCellValue(Convert.ToString(RowValues[i]));
                 }
                 rownum++;
             }
