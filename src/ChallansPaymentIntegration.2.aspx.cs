@@ -45,7 +45,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
         {
             string fn1;
-            foreach (string ttumformtype in abbrformtype.Split(','))
+            foreach (string ttumformtype in abbrformtype.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 // One file per form type, e.g. "ttum_26Q_150624.txt", placed beside the zip.
                 fn1= dir + "\\" + fname + '_' + ttumformtype +'_' + DateTime.Now.ToString("ddMMyy")+ext; 
