@@ -34,7 +34,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage, System.Web.S
         }
         catch (Exception)
         {
-            
+            throw;
         }
 
         WriteToLogFile("After IsOltasBlocked()");
