@@ -102,7 +102,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             SwRT02 = new StreamWriter(RT02FilePath);
 
             WriteToLogFile("Step 3 Before GetRT01Data()");
-            List<RT01> RT01List = new ChallanFacade().GetRT01Data(Common.ConvertToInt(ddlMonth.SelectedValue), false, false, 15, string.Empty, string.Empty, ABConcept, VendorBranchcode);
+            List<RT01> RT01List = new ChallanFacade().GetRT01Data(Common.ConvertToInt(ddlMonth.SelectedValue), false, false, (int)Globals.Banks.JandK, string.Empty, string.Empty, ABConcept, VendorBranchcode);
             WriteToLogFile("Step 3 After GetRT01Data()");
 
             string TDSITNo = null;
@@ -313,7 +313,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
 
             WriteToLogFile("Step 3 Before GetRT01Data()");
 
-            List<RT01> RT01List = new ChallanFacade().GetRT01Data(Common.ConvertToInt(ddlMonth.SelectedValue), false, false, 17, StaffBranchCode, OPBranchCode, ABConcept, VendorBranchcode);
+            List<RT01> RT01List = new ChallanFacade().GetRT01Data(Common.ConvertToInt(ddlMonth.SelectedValue), false, false, (int)Globals.Banks.BOM, StaffBranchCode, OPBranchCode, ABConcept, VendorBranchcode);
 
             WriteToLogFile("Step 3 After GetRT01Data()");
 

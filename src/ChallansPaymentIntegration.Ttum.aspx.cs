@@ -268,7 +268,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             // The credit narration for non-KB/Corp/AB banks copies the last debit's narration, so
             // its month comes from the last matched row.
             particular2 = t.Particular2; ;
-            file.WriteLine(t.ToStringKB(hdnIsKB.Value=="1" ? 6 : hdnIsCBI.Value=="1" ? 7 : hdnIsUCO.Value=="1" ? 3 : hdnIsSynd.Value=="1"?11 : hdnIsCorp.Value=="1"?14:8));
+            file.WriteLine(t.ToStringKB(hdnIsKB.Value=="1" ? (int)Globals.Banks.KarurVysya : hdnIsCBI.Value=="1" ? (int)Globals.Banks.CBI : hdnIsUCO.Value=="1" ? (int)Globals.Banks.UCO : hdnIsSynd.Value=="1" ? (int)Globals.Banks.Syndicate : hdnIsCorp.Value=="1" ? (int)Globals.Banks.CORPBANK : (int)Globals.Banks.AndhraBank));
         }
 
             TTUM ttum = new TTUM();
@@ -281,8 +281,8 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             ttum.Particular2 = hdnIsKB.Value == "1" || hdnIsCorp.Value == "1" ? "eTDS" : hdnIsAB.Value=="1"?"eTds 281" :particular2;
             ttum.Amount = amount.ToString("0.00");
             // The credit line's ToStringKB argument is chosen without the CBI and Synd branches
-            // used for the debits, so those banks get 8 here.
-            file.WriteLine(ttum.ToStringKB(hdnIsKB.Value == "1" ? 6 : hdnIsUCO.Value == "1" ? 3 : hdnIsCorp.Value == "1" ? 14 : 8));
+            // used for the debits, so those banks get AndhraBank's number here.
+            file.WriteLine(ttum.ToStringKB(hdnIsKB.Value == "1" ? (int)Globals.Banks.KarurVysya : hdnIsUCO.Value == "1" ? (int)Globals.Banks.UCO : hdnIsCorp.Value == "1" ? (int)Globals.Banks.CORPBANK : (int)Globals.Banks.AndhraBank));
 
             file.Close();
             file.Dispose();
@@ -312,7 +312,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         {
             amount += Common.ConvertToDouble(t.Amount);
             particular2 = t.Particular2; ;
-            file.WriteLine(t.ToStringKB(hdnIsKB.Value=="1" ? 6 : hdnIsCBI.Value=="1" ? 7 : hdnIsUCO.Value=="1" ? 3 : hdnIsSynd.Value=="1"?11 : hdnIsCorp.Value=="1"?14:8));
+            file.WriteLine(t.ToStringKB(hdnIsKB.Value=="1" ? (int)Globals.Banks.KarurVysya : hdnIsCBI.Value=="1" ? (int)Globals.Banks.CBI : hdnIsUCO.Value=="1" ? (int)Globals.Banks.UCO : hdnIsSynd.Value=="1" ? (int)Globals.Banks.Syndicate : hdnIsCorp.Value=="1" ? (int)Globals.Banks.CORPBANK : (int)Globals.Banks.AndhraBank));
         }
 
             TTUM ttum = new TTUM();
@@ -325,7 +325,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             ttum.Particular2 = hdnIsKB.Value == "1" || hdnIsCorp.Value == "1" ? "eTDS" : hdnIsAB.Value=="1"?"eTds 281" :particular2;
             ttum.Amount = amount.ToString("0.00");
             // The credit line's argument omits the CBI and Synd choices that the debit lines use.
-            file.WriteLine(ttum.ToStringKB(hdnIsKB.Value == "1" ? 6 : hdnIsUCO.Value == "1" ? 3 : hdnIsCorp.Value == "1" ? 14 : 8));
+            file.WriteLine(ttum.ToStringKB(hdnIsKB.Value == "1" ? (int)Globals.Banks.KarurVysya : hdnIsUCO.Value == "1" ? (int)Globals.Banks.UCO : hdnIsCorp.Value == "1" ? (int)Globals.Banks.CORPBANK : (int)Globals.Banks.AndhraBank));
 
             file.Close();
             file.Dispose();

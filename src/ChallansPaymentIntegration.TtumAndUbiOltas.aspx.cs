@@ -337,7 +337,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         WriteToLogFile("Before GetRT01Data(). ddlMonth.SelectedValue : =" + ddlMonth.SelectedValue);
         // The month comes from the dropdown. The branch codes and ABConcept passed in are page
         // members.
-        List<RT01> rt01 = new ChallanFacade().GetRT01Data(Common.ConvertToInt(ddlMonth.SelectedValue), false, false, 1, StaffBranchCode,OPBranchCode,ABConcept,VendorBranchcode);
+        List<RT01> rt01 = new ChallanFacade().GetRT01Data(Common.ConvertToInt(ddlMonth.SelectedValue), false, false, (int)Globals.Banks.UnionBank, StaffBranchCode,OPBranchCode,ABConcept,VendorBranchcode);
         WriteToLogFile("After GetRT01Data()");
         string TotalRecords = null;
         int UBINCount = 0;
