@@ -332,8 +332,8 @@ public partial class Challan_ChallansPaymentIntegration : BasePage, System.Web.S
                 // recomputed from the month's bulk deduction count.
                 string lockTillStep = LoadLockedDedDetails((int)EditForm_Section.EFS_Deductee_Details, (int)Challan_Details.Section_Id);
                 // Convert.ToInt16 throws if the month value is empty or not numeric.
-                int bonusCnt = new ChallanFacade().GetBulkDedDetailsMonthwiseCount(Convert.ToInt16(ddlMonth.SelectedValue));
-                UpdateStatus((int)EditForm_Section.EFS_Deductee_Details, bonusCnt, (int)Challan_Details.Section_Id);
+                int bulkDedCount = new ChallanFacade().GetBulkDedDetailsMonthwiseCount(Convert.ToInt16(ddlMonth.SelectedValue));
+                UpdateStatus((int)EditForm_Section.EFS_Deductee_Details, bulkDedCount, (int)Challan_Details.Section_Id);
 
                 btnGenerateOltas.Visible = false;
                 btnGenerateTTUM.Visible = false;

@@ -32,24 +32,24 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         string fzip = dir + "\\" + fname + '_' + DateTime.Now.ToString("ddMMyy")+".zip";
         if (File.Exists(fzip)) File.Delete(fzip);
         double amount=0;
-        string abbrformtype="";
+        string formTypes="";
         foreach (System.Data.DataRow dr in tbl.AsEnumerable())
         {
-            string Formtype = dr.Field<string>("FORMTYPE");
+            string formType = dr.Field<string>("FORMTYPE");
             // Each form type is listed once; the test compares whole items of the comma list.
-            if (!abbrformtype.Split(',').Contains(Formtype))
-                abbrformtype=abbrformtype==""?Formtype:abbrformtype+","+ Formtype;
+            if (!formTypes.Split(',').Contains(formType))
+                formTypes=formTypes==""?formType:formTypes+","+ formType;
         }
         // The list is split on commas again below, so a FORMTYPE value holding a comma would
         // become two names.
         using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
         {
-            string fn1;
-            foreach (string ttumformtype in abbrformtype.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            string formTypeFilePath;
+            foreach (string ttumformtype in formTypes.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 // One file per form type, e.g. "ttum_26Q_150624.txt", placed beside the zip.
-                fn1= dir + "\\" + fname + '_' + ttumformtype +'_' + DateTime.Now.ToString("ddMMyy")+ext; 
-                StreamWriter file1 = new StreamWriter(fn1);
+                formTypeFilePath= dir + "\\" + fname + '_' + ttumformtype +'_' + DateTime.Now.ToString("ddMMyy")+ext; 
+                StreamWriter writer = new StreamWriter(formTypeFilePath);
                 // The join key turns a period month number from TTUMList into the "MMYY" form held
                 // in tbl. Months 1 to 3 take the year after FinYear; the rest take FinYear. With
                 // FinYear "2023", month "4" gives "0423" and month "2" gives "0224".
@@ -82,7 +82,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
                     // rows it stays empty.
                     remark = t.Particular2;
      
-                    file1.WriteLine(t.ToStringTMB());                    
+                    writer.WriteLine(t.ToStringTMB());                    
                 }
 
                                     
@@ -95,12 +95,12 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
                     ttum.Particular1 =  "";
                     ttum.Particular2 =   remark;
                     ttum.Amount = amount.ToString("0");
-                    file1.WriteLine(ttum.ToStringTMB());
+                    writer.WriteLine(ttum.ToStringTMB());
 
-                    file1.Close();
-                    file1.Dispose();
+                    writer.Close();
+                    writer.Dispose();
                     // An empty second argument puts the file at the zip root with no folder path.
-                    zip.AddFile(fn1,"");
+                    zip.AddFile(formTypeFilePath,"");
             }
             zip.Save(fzip);
             zip.Dispose();
@@ -122,7 +122,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     private void GenerateTTUMForJK(string Folder, List<TTUM> TTUMList, DataTable tbl)
     {
         StreamWriter file = new StreamWriter(Folder);
-        var l = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear!="2" & tt.MonthYear !="3" ? SessionHelper.Current.FinYear.Substring(2,2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
+        var ttumList = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear!="2" & tt.MonthYear !="3" ? SessionHelper.Current.FinYear.Substring(2,2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
         {
             AccountNo = tt.AccountNo,
             TranType = "D",
@@ -133,7 +133,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         }).ToList();
         // Kept empty; it serves only as a blank pad source for the fixed-width filler fields.
         string particular1 = "";
-        foreach (TTUM t in l)
+        foreach (TTUM t in ttumList)
         {
             // Substring(0, 4) throws when an account number is shorter than four characters; the
             // first four characters are written as the branch code.
@@ -152,7 +152,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     {
         double amount = 0;        
         StreamWriter file = new StreamWriter(Folder);
-        var l = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear != "2" & tt.MonthYear != "3" ? SessionHelper.Current.FinYear.Substring(2,2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
+        var ttumList = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear != "2" & tt.MonthYear != "3" ? SessionHelper.Current.FinYear.Substring(2,2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
         {
             AccountNo = tt.AccountNo,
             TranType = "D",
@@ -165,7 +165,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
    
         amount = 0;
         string remark = string.Empty;
-        foreach (TTUM t in l)
+        foreach (TTUM t in ttumList)
         {
             amount += Common.ConvertToDouble(t.Amount);
             // The credit remark takes the period of the first matched row only, e.g. "APR23".
@@ -193,7 +193,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     {
         double amount = 0;
         StreamWriter file = new StreamWriter(Folder);
-        var l = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear != "2" & tt.MonthYear != "3" ? SessionHelper.Current.FinYear.Substring(2, 2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
+        var ttumList = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear != "2" & tt.MonthYear != "3" ? SessionHelper.Current.FinYear.Substring(2, 2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
         {
             AccountNo = tt.AccountNo,
             TranType = "54",
@@ -205,7 +205,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         }).ToList();
 
         amount = 0;
-        foreach (TTUM t in l)
+        foreach (TTUM t in ttumList)
         {
             amount += Common.ConvertToDouble(t.Amount);
             // Removing the point assumes the stored amount already has two decimals; "1500"
@@ -222,20 +222,20 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         ttum.Particular2 = "eTDS Cr";
         // The double total is turned into paise by its text: 1234.5 gives "123450", 1234 gives
         // "123400", 1234.56 gives "123456".
-        string[] sam = amount.ToString().Split('.');
-        string amt = "";
-        if (sam.Length > 1)
+        string[] amountParts = amount.ToString().Split('.');
+        string paise = "";
+        if (amountParts.Length > 1)
         {
-            if (sam[1].Length < 2)
-                amt = sam[0] + sam[1] + "0";
+            if (amountParts[1].Length < 2)
+                paise = amountParts[0] + amountParts[1] + "0";
             else
-                amt = sam[0] + sam[1];
+                paise = amountParts[0] + amountParts[1];
         }
         else
         {
-            amt = sam[0] + "00";
+            paise = amountParts[0] + "00";
         }
-        ttum.Amount = amt.PadLeft(16, '0');
+        ttum.Amount = paise.PadLeft(16, '0');
         file.WriteLine(ttum.ToStringCBI());
 
         file.Close();
@@ -249,7 +249,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     {
         double amount = 0;
         StreamWriter file = new StreamWriter(Folder);
-        var l = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear != "2" & tt.MonthYear != "3" ? SessionHelper.Current.FinYear.Substring(2, 2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
+        var ttumList = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear != "2" & tt.MonthYear != "3" ? SessionHelper.Current.FinYear.Substring(2, 2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
         {
             AccountNo = tt.AccountNo,
             TranType = "D",
@@ -262,7 +262,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
 
         amount = 0;
         string particular2 = string.Empty;
-        foreach (TTUM t in l)
+        foreach (TTUM t in ttumList)
         {
             amount += Common.ConvertToDouble(t.Amount);
             // The credit narration for non-KB/Corp/AB banks copies the last debit's narration, so
@@ -295,7 +295,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     {
         double amount=0;        
         StreamWriter file = new StreamWriter(Folder);
-        var l = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear != "2" & tt.MonthYear != "3" ? SessionHelper.Current.FinYear.Substring(2, 2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
+        var ttumList = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear != "2" & tt.MonthYear != "3" ? SessionHelper.Current.FinYear.Substring(2, 2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
         {
             AccountNo = tt.AccountNo,
             TranType = "D",
@@ -308,7 +308,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
 
         amount = 0;
         string particular2 = string.Empty;
-        foreach (TTUM t in l)
+        foreach (TTUM t in ttumList)
         {
             amount += Common.ConvertToDouble(t.Amount);
             particular2 = t.Particular2; ;

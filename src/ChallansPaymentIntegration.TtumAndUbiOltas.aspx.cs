@@ -303,11 +303,11 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         sw.Close();
         sw.Dispose();
         // The zip holds the text file at its root, with no folder inside the archive.
-        using (ZipFile x = new ZipFile())
+        using (ZipFile zip = new ZipFile())
         {
-            x.AddFile(downloadTextlink, "");
-            x.Save(downloadZiplink);
-            x.Dispose();
+            zip.AddFile(downloadTextlink, "");
+            zip.Save(downloadZiplink);
+            zip.Dispose();
         }
          
         string Rt02FilePath = path + @"\C7220080290179" + DateTime.Now.ToString("ddMMyy") + (btanenable ? "42.txt" : "32.txt");
@@ -339,29 +339,29 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         // members.
         List<RT01> rt01 = new ChallanFacade().GetRT01Data(Common.ConvertToInt(ddlMonth.SelectedValue), false, false, (int)Globals.Banks.UnionBank, StaffBranchCode,OPBranchCode,ABConcept,VendorBranchcode);
         WriteToLogFile("After GetRT01Data()");
-        string TotalRecords = null;
-        int UBINCount = 0;
-        int UBICOunt = 0;
-        double UBIChallan = 0;
-        double UBIBanking = 0;
+        string rtFileNumber = null;
+        int individualCount = 0;
+        int companyCount = 0;
+        double companyAmount = 0;
+        double individualAmount = 0;
         WriteToLogFile("Step 6");
         foreach (RT01 rt in rt01)
         {
-            // TotalRecords drops the first character of the file number, for example "C00012"
+            // rtFileNumber drops the first character of the file number, for example "C00012"
             // becomes "00012". It is overwritten on every pass, so the last record's number is the
             // one used for the branch scroll below.
-            TotalRecords = rt.RT1FileNumber.Substring(1, rt.RT1FileNumber.Length - 1);
+            rtFileNumber = rt.RT1FileNumber.Substring(1, rt.RT1FileNumber.Length - 1);
             // Major head 0020 challans are counted and totalled on their own. Every other head
             // code goes to the second count and total.
             if (rt.MajorHeadCode == "0020")
             {
-                UBICOunt += 1;
-                UBIChallan += rt.TotalAmountpaid;
+                companyCount += 1;
+                companyAmount += rt.TotalAmountpaid;
             }
             else
             {
-                UBINCount += 1;
-                UBIBanking += rt.TotalAmountpaid;
+                individualCount += 1;
+                individualAmount += rt.TotalAmountpaid;
             }
 
             // Every RT01 line is written to both files. The two files differ only in their summary
@@ -391,10 +391,10 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             RT4New.Trans_Date = RT4.Trans_Date = DateTime.Now.ToString("ddMMyy");
             RT4New.Refund_Date = RT4.Refund_Date = "";
             WriteToLogFile("Step 9");
-            RT4.ChallanCount = UBICOunt.ToString();
-            RT4.TotalChallanAmount = UBIChallan;
-            RT4New.ChallanCount = UBINCount.ToString();
-            RT4New.TotalChallanAmount = UBIBanking;
+            RT4.ChallanCount = companyCount.ToString();
+            RT4.TotalChallanAmount = companyAmount;
+            RT4New.ChallanCount = individualCount.ToString();
+            RT4New.TotalChallanAmount = individualAmount;
             WriteToLogFile("Step 10");
             rt04Writer.WriteLine(RT4.ToString());
             rt04Writer.WriteLine(RT4New.ToString());
@@ -408,18 +408,18 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             // are changed, and the counts and totals are set again before writing.
             RT4New.BranchCode = RT4.BranchCode = "0179";
             RT4New.RecordType = RT4.RecordType = "02";
-            RT4.ChallanCount = UBICOunt.ToString();
-            RT4.TotalChallanAmount = UBIChallan;
+            RT4.ChallanCount = companyCount.ToString();
+            RT4.TotalChallanAmount = companyAmount;
             RT4.ZAOCode = "722008";
             // The branch scroll is the "C" or "I" prefix followed by the trimmed file number taken
             // from the last RT01 record.
-            RT4.BranchScroll = "C" + TotalRecords;
+            RT4.BranchScroll = "C" + rtFileNumber;
             WriteToLogFile("Step 12");
 
-            RT4New.ChallanCount = UBINCount.ToString();
-            RT4New.TotalChallanAmount = UBIBanking;
+            RT4New.ChallanCount = individualCount.ToString();
+            RT4New.TotalChallanAmount = individualAmount;
             RT4New.ZAOCode = "722008";
-            RT4New.BranchScroll = "I" + TotalRecords;
+            RT4New.BranchScroll = "I" + rtFileNumber;
             RT02.WriteLine(RT4.ToRT02String());
             RT02.WriteLine(RT4New.ToRT02String());
             RT02.Close();
