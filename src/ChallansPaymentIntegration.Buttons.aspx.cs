@@ -43,14 +43,14 @@ public partial class Challan_ChallansPaymentIntegration : BasePage, System.Web.S
         var branchID = Convert.ToInt32(SessionHelper.Current.SelectedBranchID);
         var finYear = Common.ConvertToInt(SessionHelper.Current.FinYear);
         // This builds the financial-year folder name, e.g. finYear 2023 gives "2023-24".
-        var filePath = Common.ConvertToString(finYear) + "-" + Common.ConvertToString(finYear + 1).Substring(2);
+        var strFinYear = Common.ConvertToString(finYear) + "-" + Common.ConvertToString(finYear + 1).Substring(2);
         string templateFolder = Server.MapPath("..") + "\\Templates";
         string userFolder = "", historyFolder = "";
 
         userFolder = mappath + "\\UserFiles";
         CreateFolder(userFolder);
 
-        userFolder = userFolder + "\\" + filePath;
+        userFolder = userFolder + "\\" + strFinYear;
         CreateFolder(userFolder);
 
         Dictionary<string, string> copyFileDetails = new Dictionary<string, string>();
@@ -212,7 +212,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage, System.Web.S
 
     protected void btnCreate_Click(object sender, System.EventArgs e)
     {
-        var showCAPEInvalidNewTan = ConfigurationManager.AppSettings["EnableTan"] != null
+        var enableTan = ConfigurationManager.AppSettings["EnableTan"] != null
                                         ? ConfigurationManager.AppSettings["EnableTan"] == "1"
                                         : false;
         int updateCount = 0;
@@ -241,7 +241,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage, System.Web.S
                                             ),
                                             hdnIsUBI.Value == "1" ? (int)Globals.Banks.UnionBank : hdnIsUCO.Value == "1" ? (int)Globals.Banks.UCO : hdnIsSBP.Value == "1" ? (int)Globals.Banks.SBP :
                                                     hdnIsCB.Value == "1" ? (int)Globals.Banks.CB : hdnIsCBI.Value == "1" ? (int)Globals.Banks.CBI :
-                                                    hdnIsAB.Value == "1" ? (int)Globals.Banks.AndhraBank : (hdnIsUBI.Value == "1" && showCAPEInvalidNewTan != false) ? (int)Globals.Banks.UBI :
+                                                    hdnIsAB.Value == "1" ? (int)Globals.Banks.AndhraBank : (hdnIsUBI.Value == "1" && enableTan != false) ? (int)Globals.Banks.UBI :
                                                     hdnIsUB.Value == "1" ? (int)Globals.Banks.UnitedBank :
                                                     hdnIsSynd.Value == "1" ? (int)Globals.Banks.Syndicate :
                                                     hdnIsOBC.Value == "1" ? (int)Globals.Banks.OBC :

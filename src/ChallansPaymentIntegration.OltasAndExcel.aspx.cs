@@ -31,8 +31,8 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         StreamWriter SwRT02 = null;
         string FilesPath = Server.MapPath("~");
 
-        int BranchCode = SessionHelper.Current.SelectedBranchID;
-        WriteToLogFile("Step 1 BranchID : " + BranchCode);
+        int branchId = SessionHelper.Current.SelectedBranchID;
+        WriteToLogFile("Step 1 BranchID : " + branchId);
         int finYear = Common.ConvertToInt(SessionHelper.Current.FinYear);
         // For finYear 2024 this yields "2024-25", the folder name under UserFiles.
         string strFinYear = Common.ConvertToString(finYear) + "-" +
@@ -48,7 +48,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
 
         // Per-branch folder, e.g. UserFiles\2024-25\12\Oltas, while History is shared by all
         // branches of the year.
-        FilesPath = FilesPath + @"\" + BranchCode + @"\Oltas";
+        FilesPath = FilesPath + @"\" + branchId + @"\Oltas";
         CreateFolder(FilesPath);
 
         // File names carry only the day, so a second run on the same day overwrites the earlier
@@ -254,8 +254,8 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         StreamWriter Sw = null;
         string FilesPath = Server.MapPath("~");
 
-        int BranchCode = SessionHelper.Current.SelectedBranchID;
-        WriteToLogFile("Step 1 BranchID : " + BranchCode);
+        int branchId = SessionHelper.Current.SelectedBranchID;
+        WriteToLogFile("Step 1 BranchID : " + branchId);
         int finYear = Common.ConvertToInt(SessionHelper.Current.FinYear);
         string strFinYear = Common.ConvertToString(finYear) + "-" +
                             Common.ConvertToString(finYear + 1).Substring(2);
@@ -267,7 +267,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         string HistoryPath = FilesPath + @"\History";
         CreateFolder(HistoryPath);
 
-        FilesPath = FilesPath + @"\" + BranchCode + @"\Oltas";
+        FilesPath = FilesPath + @"\" + branchId + @"\Oltas";
         CreateFolder(FilesPath);
 
         string ChallanDeductionLinkFilePath = FilesPath + @"\" + "DedCha_" + DateTime.Now.ToString("ddMMyy") + ".txt";
@@ -396,8 +396,8 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
 
         Dictionary<string, string> ListOfFilesToBeCopied = new Dictionary<string, string>();
         string FilesPath = Server.MapPath("~");
-        int BranchCode = SessionHelper.Current.SelectedBranchID;
-        WriteToLogFile("Step 1 BranchID : " + BranchCode);
+        int branchId = SessionHelper.Current.SelectedBranchID;
+        WriteToLogFile("Step 1 BranchID : " + branchId);
 
         int finYear = Common.ConvertToInt(SessionHelper.Current.FinYear);
         string strFinYear = Common.ConvertToString(finYear) + "-" + Common.ConvertToString(finYear + 1).Substring(2);
@@ -409,7 +409,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         string HistoryPath = FilesPath + @"\History";
         CreateFolder(HistoryPath);
 
-        FilesPath = FilesPath + @"\" + BranchCode + @"\Oltas";
+        FilesPath = FilesPath + @"\" + branchId + @"\Oltas";
         CreateFolder(FilesPath);
         WriteToLogFile("Step 2");
         string DumpFilePath = string.Empty;
@@ -425,15 +425,15 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
 
         // Passes true if any of the KB, Corp or TMB hidden flags is "1".
         List<RT01> RT01List = new ChallanFacade().GetIBOltasfile(txtAccountNo.Text, hdnIsKB.Value == "1" || hdnIsCorp.Value == "1" || hdnIsTMB.Value == "1");
-        string TTUMFormTypes = "";
+        string NaturesOfPayment = "";
         foreach (RT01 obj in RT01List)
         {
-            string temp = obj.NatureofPayment;
+            string natureOfPayment = obj.NatureofPayment;
             // Builds a comma-separated list of distinct NatureofPayment values, comparing whole
             // items, so a value that is part of a longer listed value is still listed.
-            if (!TTUMFormTypes.Split(',').Contains(temp))
+            if (!NaturesOfPayment.Split(',').Contains(natureOfPayment))
             {
-                TTUMFormTypes = TTUMFormTypes != "" ? TTUMFormTypes + "," + temp : temp;
+                NaturesOfPayment = NaturesOfPayment != "" ? NaturesOfPayment + "," + natureOfPayment : natureOfPayment;
             }
         }
         WriteToLogFile("Step 3 After GetIBOltasfile()");
@@ -441,20 +441,20 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         var ZipFilePath = FilesPath + @"\" + DateTime.Now.ToString("ddMMyyyy") + ".zip";
         // With an empty RT01List the split yields one empty type, no rows match, and an empty zip
         // is still saved.
-        foreach (var ttumFormType in TTUMFormTypes.Split(','))
+        foreach (var natureOfPayment in NaturesOfPayment.Split(','))
         {
             int i = 1;
             int skip = 0;
             int take = 500;
             WriteToLogFile("Step 4 Before RT01 While Loop");
-            var items = RT01List.Where(item => item.NatureofPayment == ttumFormType).ToList();
+            var items = RT01List.Where(item => item.NatureofPayment == natureOfPayment).ToList();
             // Each file holds at most 500 rows; 1,200 rows of one type give files numbered 01, 02
             // and 03 with 500, 500 and 200 rows.
             while (skip < items.Count())
             {
                 // The two-digit counter restarts at 01 for each payment type, so names stay unique
                 // by type and part.
-                DumpFilePath = FilesPath + @"\" + "Dtax_" + ttumFormType + "_" + DateTime.Now.ToString("ddMMyy") + i.ToString("00") + ".txt";
+                DumpFilePath = FilesPath + @"\" + "Dtax_" + natureOfPayment + "_" + DateTime.Now.ToString("ddMMyy") + i.ToString("00") + ".txt";
                 if (File.Exists(DumpFilePath))
                 {
                     File.Delete(DumpFilePath);

@@ -19,14 +19,14 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     #region public Methods
     /// <summary>
     /// Builds one posting file per distinct FORMTYPE in tbl and zips them; the zip path is the
-    /// returned value. Folder is a full file path, whose directory, name and extension seed every
+    /// returned value. The directory, name and extension of filePath seed every
     /// file name here.
     /// </summary>
-    private string GenerateTTUMForTMB(string Folder, List<TTUM> TTUMList, DataTable tbl)
+    private string GenerateTTUMForTMB(string filePath, List<TTUM> TTUMList, DataTable tbl)
     {
-        string dir = Path.GetDirectoryName(Folder);      
-        string fname = Path.GetFileNameWithoutExtension(Folder);
-        string ext=Path.GetExtension(Folder);
+        string dir = Path.GetDirectoryName(filePath);      
+        string fname = Path.GetFileNameWithoutExtension(filePath);
+        string ext=Path.GetExtension(filePath);
         // Zip name carries today's date, e.g. "D:\out\ttum.txt" gives "D:\out\ttum_150624.zip"; an
         // existing zip of the same name is replaced.
         string fzip = dir + "\\" + fname + '_' + DateTime.Now.ToString("ddMMyy")+".zip";
@@ -119,9 +119,9 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     /// Writes a debit and a matching credit line for every matched row, so the pool is credited per
     /// branch rather than once in total.
     /// </summary>
-    private void GenerateTTUMForJK(string Folder, List<TTUM> TTUMList, DataTable tbl)
+    private void GenerateTTUMForJK(string filePath, List<TTUM> TTUMList, DataTable tbl)
     {
-        StreamWriter file = new StreamWriter(Folder);
+        StreamWriter file = new StreamWriter(filePath);
         var ttumList = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear!="2" & tt.MonthYear !="3" ? SessionHelper.Current.FinYear.Substring(2,2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
         {
             AccountNo = tt.AccountNo,
@@ -148,10 +148,10 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     /// <summary>
     /// KGSGB format: one debit per matched row, then one credit for the total with two decimals.
     /// </summary>
-    private void GenerateTTUMForKGSGB(string Folder, List<TTUM> TTUMList, DataTable tbl)
+    private void GenerateTTUMForKGSGB(string filePath, List<TTUM> TTUMList, DataTable tbl)
     {
         double amount = 0;        
-        StreamWriter file = new StreamWriter(Folder);
+        StreamWriter file = new StreamWriter(filePath);
         var ttumList = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear != "2" & tt.MonthYear != "3" ? SessionHelper.Current.FinYear.Substring(2,2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
         {
             AccountNo = tt.AccountNo,
@@ -189,10 +189,10 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     /// <summary>
     /// CBI format: amounts are written with the decimal point removed and zero-padded to 16 digits.
     /// </summary>
-    private void GenerateTTUMForCBI(string Folder, List<TTUM> TTUMList, DataTable tbl)
+    private void GenerateTTUMForCBI(string filePath, List<TTUM> TTUMList, DataTable tbl)
     {
         double amount = 0;
-        StreamWriter file = new StreamWriter(Folder);
+        StreamWriter file = new StreamWriter(filePath);
         var ttumList = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear != "2" & tt.MonthYear != "3" ? SessionHelper.Current.FinYear.Substring(2, 2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
         {
             AccountNo = tt.AccountNo,
@@ -245,10 +245,10 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     /// The format variant comes from page hidden flags. KB and Corp use "eTDS", AB uses "eTds 281",
     /// and others get a month narration. The number given to ToStringKB depends on the bank.
     /// </summary>
-    private void GenerateTTUMForKB_UCO_AB_CORP_BOM_2(string Folder,List<TTUM> TTUMList,DataTable tbl)
+    private void GenerateTTUMForKB_UCO_AB_CORP_BOM_2(string filePath,List<TTUM> TTUMList,DataTable tbl)
     {
         double amount = 0;
-        StreamWriter file = new StreamWriter(Folder);
+        StreamWriter file = new StreamWriter(filePath);
         var ttumList = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear != "2" & tt.MonthYear != "3" ? SessionHelper.Current.FinYear.Substring(2, 2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
         {
             AccountNo = tt.AccountNo,
@@ -291,10 +291,10 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
      /// Same output as GenerateTTUMForKB_UCO_AB_CORP_BOM_2; changes to one should be mirrored in
      /// the other.
      /// </summary>
-     private void GenerateTTUMForKB_UCO_AB_CORP_BOM(string Folder,List<TTUM> TTUMList,DataTable tbl)
+     private void GenerateTTUMForKB_UCO_AB_CORP_BOM(string filePath,List<TTUM> TTUMList,DataTable tbl)
     {
         double amount=0;        
-        StreamWriter file = new StreamWriter(Folder);
+        StreamWriter file = new StreamWriter(filePath);
         var ttumList = TTUMList.Join(tbl.AsEnumerable(), tt => new { BranchID = tt.BranchID, FormType = tt.Particular2, MonthYear = tt.MonthYear.PadLeft(2,'0') + (tt.MonthYear != "1" && tt.MonthYear != "2" & tt.MonthYear != "3" ? SessionHelper.Current.FinYear.Substring(2, 2) : (Common.ConvertToInt(SessionHelper.Current.FinYear) + 1).ToString().Substring(2, 2)).ToString() }, t => new { BranchID = t.Field<int>("BRANCHID"), FormType = t.Field<string>("FORMTYPE"), MonthYear = t.Field<string>("MONTHYEAR") }, (tt, t) => new TTUM
         {
             AccountNo = tt.AccountNo,

@@ -24,13 +24,13 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     /// <summary>
     /// Method to generate pipe-delimited TTUM file
     /// </summary>
-    /// <param name="Folder">Physical path of TTUM file to be saved</param>
+    /// <param name="filePath">Physical path of TTUM file to be saved</param>
     /// <param name="TTUMList">List collection to be saved as TTUM</param>
     /// <param name="tbl">Datatable for branch mapping</param>
-    private void GenerateTTUMForOBC(string Folder, List<TTUM> TTUMList, DataTable tbl)
+    private void GenerateTTUMForOBC(string filePath, List<TTUM> TTUMList, DataTable tbl)
     {
         double Amount = 0d;
-        StreamWriter w = new StreamWriter(Folder);
+        StreamWriter w = new StreamWriter(filePath);
 
         // The join key is a two-digit month followed by a two-digit year. Months 1 to 3 take the
         // year after the session FinYear; every other month takes FinYear itself. With FinYear
@@ -79,17 +79,17 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     /// <summary>
     /// Method to generate fixed-width TTUM file
     /// </summary>
-    /// <param name="Folder">Physical path of TTUM file to be saved</param>
+    /// <param name="filePath">Physical path of TTUM file to be saved</param>
     /// <param name="TTUMList">List collection to be saved as TTUM</param>
     /// <param name="tbl">Datatable for branch mapping</param>
-    private void GenerateTTUMForSB(string Folder, List<TTUM> TTUMList, DataTable tbl)
+    private void GenerateTTUMForSB(string filePath, List<TTUM> TTUMList, DataTable tbl)
     {
         double Amount = 0d;
         string dt = DateTime.Now.ToString("yyyyMMdd");
         string mon = DateTime.Now.ToString("MMM").ToUpper();
         string yr = DateTime.Now.ToString("yyyy");
         string Empty = "";
-        StreamWriter w = new StreamWriter(Folder);
+        StreamWriter w = new StreamWriter(filePath);
 
         // The header record is "1" followed by today's date as yyyyMMdd.
         w.WriteLine("1" + dt.ToString());
@@ -144,10 +144,10 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     /// Method to generate TTUM excel file from template
     /// </summary>
     /// <param name="templatesPath">Physical path of the templates folder</param>
-    /// <param name="Folder">Physical path of TTUM file to be saved</param>
+    /// <param name="filePath">Physical path of TTUM file to be saved</param>
     /// <param name="TTUMList">List collection to be saved as TTUM</param>
     /// <param name="tbl">Datatable for branch mapping</param>
-    private void GenerateTTUMForCB(string templatesPath, string Folder, List<TTUM> TTUMList, DataTable tbl)
+    private void GenerateTTUMForCB(string templatesPath, string filePath, List<TTUM> TTUMList, DataTable tbl)
     {
         // FromDP goes through an int conversion, so leading zeros in Particular1 are dropped
         // ("0045" becomes "45"). The target DP, GL and description come from appSettings, so every
@@ -180,21 +180,21 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         string TemplateFilePath = templatesPath + "\\TTUM.xls";
         // The template is copied over any existing file at the target before the data is written
         // into the copy. The overwrite flag lets the file be regenerated on the same path.
-        File.Copy(TemplateFilePath, Folder, true);
+        File.Copy(TemplateFilePath, filePath, true);
 
-        WriteExcel(tblResult, Folder, excelHeaders);
+        WriteExcel(tblResult, filePath, excelHeaders);
     }
 
     /// <summary>
     /// Method to generate TTUM file for other banks
     /// </summary>
-    /// <param name="Folder">Physical path of TTUM file to be saved</param>
+    /// <param name="filePath">Physical path of TTUM file to be saved</param>
     /// <param name="TTUMList">List collection to be saved as TTUM</param>
     /// <param name="tbl">Datatable for branch mapping</param>
-    private void GenerateTTUMForDefault(string Folder, List<TTUM> TTUMList, DataTable tbl)
+    private void GenerateTTUMForDefault(string filePath, List<TTUM> TTUMList, DataTable tbl)
     {
         double Amount = 0d;
-        StreamWriter w = new StreamWriter(Folder);
+        StreamWriter w = new StreamWriter(filePath);
 
         List<TTUM> ttumList = (from tt in TTUMList
                                join t in tbl.AsEnumerable()
@@ -269,7 +269,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         WriteToLogFile("==== GenerateFilesForUBI :  START===");
         // EnableTan must be exactly "1" to count as on. A missing key or any other value counts as
         // off. The setting chooses the suffix of the RT02 file name and of the RT04 file name.
-        bool btanenable = System.Configuration.ConfigurationManager.AppSettings["EnableTan"] != null ? (System.Configuration.ConfigurationManager.AppSettings["EnableTan"] == "1" ? true : false) : false;
+        bool enableTan = System.Configuration.ConfigurationManager.AppSettings["EnableTan"] != null ? (System.Configuration.ConfigurationManager.AppSettings["EnableTan"] == "1" ? true : false) : false;
         Dictionary<string, string> lstFiles = new Dictionary<string, string>();
         StreamWriter sw = null;
         WriteToLogFile("Step 1");
@@ -310,8 +310,8 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             zip.Dispose();
         }
          
-        string Rt02FilePath = path + @"\C7220080290179" + DateTime.Now.ToString("ddMMyy") + (btanenable ? "42.txt" : "32.txt");
-        string fileName = DateTime.Now.ToString("ddMMyy") + (btanenable ? "40.029" : "30.029");
+        string Rt02FilePath = path + @"\C7220080290179" + DateTime.Now.ToString("ddMMyy") + (enableTan ? "42.txt" : "32.txt");
+        string fileName = DateTime.Now.ToString("ddMMyy") + (enableTan ? "40.029" : "30.029");
         WriteToLogFile("Step 3 Rt02FilePath : " + Rt02FilePath);
         WriteToLogFile("Step 4 fileName : " + fileName);
         if (File.Exists(path))
@@ -454,7 +454,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         // History copies carry a timestamp down to the second on the 24-hour clock, and the RT02
         // copy keeps the file's own suffix. The dictionary keys are the source paths, so each
         // source is copied once.
-        lstFiles.Add(Rt02FilePath, historyPath + @"\C7220080290179" + DateTime.Now.ToString("ddMMyyHHmmss") + (btanenable ? "42.txt" : "32.txt"));
+        lstFiles.Add(Rt02FilePath, historyPath + @"\C7220080290179" + DateTime.Now.ToString("ddMMyyHHmmss") + (enableTan ? "42.txt" : "32.txt"));
         lstFiles.Add(downloadZiplink, historyPath + @"\DedCha_" + DateTime.Now.ToString("ddMMyyHHmmss") + ".zip");
         WriteToLogFile("Step 16");
         if (File.Exists(path))
