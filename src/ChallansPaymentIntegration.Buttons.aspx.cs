@@ -40,7 +40,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage, System.Web.S
         WriteToLogFile("After IsOltasBlocked()");
 
         string mappath = Server.MapPath("~"), logText = "";
-        var branchID = Convert.ToInt32(SessionHelper.Current.SelectedBranchID);
+        var branchID = SessionHelper.Current.SelectedBranchID;
         var finYear = Common.ConvertToInt(SessionHelper.Current.FinYear);
         // This builds the financial-year folder name, e.g. finYear 2023 gives "2023-24".
         var strFinYear = Common.ConvertToString(finYear) + "-" + Common.ConvertToString(finYear + 1).Substring(2);
@@ -59,7 +59,6 @@ public partial class Challan_ChallansPaymentIntegration : BasePage, System.Web.S
 
         //Oltas Files :-
         userFolder = userFolder + "\\" + branchID + "\\Oltas";
-        var persistantTTUMPath = userFolder;
         CreateFolder(userFolder);
 
         var generatedFileName = DateTime.Now.ToString("ddMMyy") + "30.029";
@@ -212,9 +211,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage, System.Web.S
 
     protected void btnCreate_Click(object sender, System.EventArgs e)
     {
-        var enableTan = ConfigurationManager.AppSettings["EnableTan"] != null
-                                        ? ConfigurationManager.AppSettings["EnableTan"] == "1"
-                                        : false;
+        var enableTan = ConfigurationManager.AppSettings["EnableTan"] == "1";
         int updateCount = 0;
 
         // These banks must give both a transaction number and a date before pending challans are
@@ -241,7 +238,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage, System.Web.S
                                             ),
                                             hdnIsUBI.Value == "1" ? (int)Globals.Banks.UnionBank : hdnIsUCO.Value == "1" ? (int)Globals.Banks.UCO : hdnIsSBP.Value == "1" ? (int)Globals.Banks.SBP :
                                                     hdnIsCB.Value == "1" ? (int)Globals.Banks.CB : hdnIsCBI.Value == "1" ? (int)Globals.Banks.CBI :
-                                                    hdnIsAB.Value == "1" ? (int)Globals.Banks.AndhraBank : (hdnIsUBI.Value == "1" && enableTan != false) ? (int)Globals.Banks.UBI :
+                                                    hdnIsAB.Value == "1" ? (int)Globals.Banks.AndhraBank : (hdnIsUBI.Value == "1" && enableTan) ? (int)Globals.Banks.UBI :
                                                     hdnIsUB.Value == "1" ? (int)Globals.Banks.UnitedBank :
                                                     hdnIsSynd.Value == "1" ? (int)Globals.Banks.Syndicate :
                                                     hdnIsOBC.Value == "1" ? (int)Globals.Banks.OBC :

@@ -123,12 +123,12 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
                 if (objRT01.MajorHeadCode == "0020")
                 {
                     SBPCount = SBPCount + 1;
-                    SBPAmount = SBPAmount + (double)objRT01.TotalAmountpaid;
+                    SBPAmount = SBPAmount + objRT01.TotalAmountpaid;
                 }
                 else
                 {
                     GOVTCount = GOVTCount + 1;
-                    GOVTAmount = GOVTAmount + (double)objRT01.TotalAmountpaid;
+                    GOVTAmount = GOVTAmount + objRT01.TotalAmountpaid;
                 }
 
                 Sw.WriteLine(objRT01.ToString().Replace("^I" + TDSITNo + "^", "^I" + txtIndividuals.Text + "^").Replace("^C" + TDSITNo + "^", "^C" + txtAccountNo.Text + "^"));
@@ -591,8 +591,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
             int rownum = Convert.ToInt32(sheetNoRowNumAndStartingCol[1]) - 1;
             // Each row's cells begin at the starting column read here.
             int col = Convert.ToInt32(sheetNoRowNumAndStartingCol[2]);
-            DataTable dt = new DataTable();
-            dt = ds.Tables[k];
+            DataTable dt = ds.Tables[k];
             // GetSheet returns null for an unknown sheet name, so the name must exist in the
             // template.
             ISheet sheet1 = hssfworkbook.GetSheet(sheetName);
@@ -617,19 +616,16 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
     private void InitializeWorkbook(string outputFilePath)
     {
         //Read the spreadsheet template from server local path
-        string templatePath = outputFilePath;
         // The template file is also the output file; the read stream is not closed here and can
         // hold the file while WriteToFile opens it.
-        FileStream fileStream = new FileStream(templatePath, FileMode.Open, FileAccess.Read);
+        FileStream fileStream = new FileStream(outputFilePath, FileMode.Open, FileAccess.Read);
         hssfworkbook = new HSSFWorkbook(fileStream);
     }
 
     /// Write Output File Into Disk
     private void WriteToFile(string outputFilePath)
     {
-        //File output path
-        string outputFile = outputFilePath;
-        FileInfo outputFileInfo = new FileInfo(outputFile);
+        FileInfo outputFileInfo = new FileInfo(outputFilePath);
 
         // Clearing read-only is needed because FileMode.Create fails on a read-only file.
         if (outputFileInfo.IsReadOnly)
@@ -638,7 +634,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         }
 
         //Write the stream data of workbook to the root directory
-        FileStream file = new FileStream(outputFile, FileMode.Create);
+        FileStream file = new FileStream(outputFilePath, FileMode.Create);
         hssfworkbook.Write(file);
         file.Close();
         file.Dispose();

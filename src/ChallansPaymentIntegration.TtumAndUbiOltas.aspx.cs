@@ -269,7 +269,7 @@ public partial class Challan_ChallansPaymentIntegration : BasePage
         WriteToLogFile("==== GenerateFilesForUBI :  START===");
         // EnableTan must be exactly "1" to count as on. A missing key or any other value counts as
         // off. The setting chooses the suffix of the RT02 file name and of the RT04 file name.
-        bool enableTan = System.Configuration.ConfigurationManager.AppSettings["EnableTan"] != null ? (System.Configuration.ConfigurationManager.AppSettings["EnableTan"] == "1" ? true : false) : false;
+        bool enableTan = System.Configuration.ConfigurationManager.AppSettings["EnableTan"] == "1";
         Dictionary<string, string> lstFiles = new Dictionary<string, string>();
         StreamWriter sw = null;
         WriteToLogFile("Step 1");
